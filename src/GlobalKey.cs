@@ -1,4 +1,4 @@
-using Evvezo.Utils;
+using RenbeVik.GMConsole;
 using UnityEngine;
 
 public class GlobalKey : SingletonMono<GlobalKey>

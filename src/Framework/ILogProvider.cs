@@ -8,7 +8,7 @@ namespace Framework
     [Flags]
     public enum LogFormat
     {
-        Sender = 1, DateTime = 2, Type = 4
+        Raw = 0, Sender = 1, DateTime = 2, Type = 4
     }
 
     public enum LogType

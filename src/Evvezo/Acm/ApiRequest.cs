@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Net.Security;
-using Facebook.Unity;
 using UnityEngine;
 using System.Security.Cryptography.X509Certificates;
 

@@ -1,4 +1,4 @@
-using Evvezo.Utilities;
+using Evvezo.Acm;
 using UnityEngine;
 
 namespace Evvezo.ACM

@@ -1,4 +1,3 @@
-using Evvezo.Utilities;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;

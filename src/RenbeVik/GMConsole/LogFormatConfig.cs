@@ -1,4 +1,5 @@
 using System;
+using Framework;
 
 namespace RenbeVik.GMConsole
 {
