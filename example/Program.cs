@@ -1,0 +1,69 @@
+// The host's part: does what the engine would do with a scene. It builds the scene's objects, sets
+// their serialized fields, runs the player loop for a while, then quits as the engine does.
+//
+//   dotnet run --project example -- acm KEY SONG_ID [SECONDS]    the content SDK's example
+using System;
+using Evvezo.ACM;
+using UnityEngine;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string mode = args.Length > 0 ? args[0] : "gameplay";
+            switch (mode)
+            {
+                case "acm":
+                    RunContentSdk(args[1], args[2], args.Length > 3 ? float.Parse(args[3]) : 1f);
+                    break;
+                default:
+                    Console.Error.WriteLine("usage: acm KEY SONG_ID [SECONDS]");
+                    return 2;
+            }
+            EngineHost.Quit();
+            return 0;
+        }
+
+        /// <summary>
+        /// Adds an ACMSDK object, initializes it with the key, gets the song's mp3 and MIDI and sends a
+        /// song_start, printing what each callback received; then runs on for the given seconds, in which
+        /// the SDK resends its queued reports every 30 s.
+        /// </summary>
+        private static void RunContentSdk(string key, string songId, float seconds)
+        {
+            ACMSDK sdk = EngineHost.AddSceneObject<ACMSDK>("ACMSDK");
+            EngineHost.Frame();
+            bool done = false;
+            sdk.Initialize(key, reason =>
+            {
+                Console.WriteLine("init fail: " + reason);
+                done = true;
+            }, config =>
+            {
+                Console.WriteLine("init success: " + string.Join(", ", config.data.ConvertAll(song => song.song_id)));
+                sdk.GetFileMp3(songId, reason =>
+                {
+                    Console.WriteLine("mp3 fail: " + reason);
+                    done = true;
+                }, (info, path) =>
+                {
+                    Console.WriteLine("mp3 success: " + path + " (from " + info.url + ")");
+                    sdk.GetFileMidi(songId, reason =>
+                    {
+                        Console.WriteLine("midi fail: " + reason);
+                        done = true;
+                    }, (midiInfo, midiPath) =>
+                    {
+                        Console.WriteLine("midi success: " + midiPath + " (from " + midiInfo.url + ")");
+                        done = true;
+                    });
+                });
+                sdk.SendEventSongStart(songId, 1, "free");
+            });
+            EngineHost.RunUntil(() => done, 60f);
+            EngineHost.Run(seconds);
+        }
+    }
+}
