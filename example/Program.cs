@@ -2,8 +2,10 @@
 // their serialized fields, runs the player loop for a while, then quits as the engine does.
 //
 //   dotnet run --project example -- acm KEY SONG_ID [SECONDS]    the content SDK's example
+//   dotnet run --project example -- inhouse SONG_ID              the in-house helper's example
 using System;
 using Evvezo.ACM;
+using Evvezo.Acm;
 using UnityEngine;
 
 namespace Example
@@ -18,8 +20,11 @@ namespace Example
                 case "acm":
                     RunContentSdk(args[1], args[2], args.Length > 3 ? float.Parse(args[3]) : 1f);
                     break;
+                case "inhouse":
+                    RunInHouseHelper(args[1]);
+                    break;
                 default:
-                    Console.Error.WriteLine("usage: acm KEY SONG_ID [SECONDS]");
+                    Console.Error.WriteLine("usage: acm KEY SONG_ID [SECONDS] | inhouse SONG_ID");
                     return 2;
             }
             EngineHost.Quit();
@@ -64,6 +69,40 @@ namespace Example
             });
             EngineHost.RunUntil(() => done, 60f);
             EngineHost.Run(seconds);
+        }
+    
+        /// <summary>
+        /// With the scene's InHouseAcmHelper object: initializes the helper, then gets the song's mp3
+        /// and MIDI through the Android SDK, printing what each callback received.
+        /// </summary>
+        private static void RunInHouseHelper(string songId)
+        {
+            Scenes.AddInHouseAcmHelper();
+            EngineHost.Frame();
+            bool done = false;
+            InHouseAcmHelper helper = InHouseAcmHelper.Instance;
+            helper.Initialize((config, text) =>
+            {
+                Console.WriteLine("init success; ACM initialized: " + helper.IsAdsProviderInitialized(InHouseAcm.NAME));
+                helper.GetFileMp3(songId, songId, () =>
+                {
+                    Console.WriteLine("mp3 fail");
+                    done = true;
+                }, path =>
+                {
+                    Console.WriteLine("mp3 success: " + path);
+                    helper.GetFileMidi(songId, () =>
+                    {
+                        Console.WriteLine("midi fail");
+                        done = true;
+                    }, midiPath =>
+                    {
+                        Console.WriteLine("midi success: " + midiPath);
+                        done = true;
+                    });
+                });
+            });
+            EngineHost.RunUntil(() => done, 60f);
         }
     }
 }

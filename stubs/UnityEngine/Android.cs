@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the Java bridge. There is no Java here: CallStatic
-// goes to the static method of the same name on the C# stand-in that EngineHost.RegisterJavaClass
-// registered for the class name.
+// goes to the static method of the same name on the C# stand-in whose full name is the Java class
+// name (in stubs/).
 using System;
 using System.Linq;
 using System.Reflection;

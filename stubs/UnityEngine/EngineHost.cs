@@ -17,7 +17,6 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Action> nextFrame = new List<Action>();
-        private static readonly Dictionary<string, Type> javaClasses = new Dictionary<string, Type>();
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double lastFrame;
 
@@ -35,16 +34,11 @@ namespace UnityEngine
             return new GameObject(name).AddComponent<T>();
         }
 
-        /// <summary>Registers the C# stand-in whose static methods answer a Java class's CallStatic.</summary>
-        public static void RegisterJavaClass(string className, Type handler)
-        {
-            javaClasses[className] = handler;
-        }
-
+        /// <summary>The C# stand-in registered for a Java class: the loaded type of that full name.</summary>
         internal static Type JavaClass(string className)
         {
-            Type handler;
-            if (!javaClasses.TryGetValue(className, out handler))
+            var handler = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
+            if (handler == null)
             {
                 throw new InvalidOperationException("java.lang.ClassNotFoundException: " + className);
             }
