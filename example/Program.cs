@@ -1,6 +1,7 @@
 // The host's part: does what the engine would do with a scene. It builds the scene's objects, sets
 // their serialized fields, runs the player loop for a while, then quits as the engine does.
 //
+//   dotnet run --project example [-- gameplay SECONDS]               the game's start: the loading screen
 //   dotnet run --project example -- acm KEY SONG_ID [SECONDS]    the content SDK's example
 //   dotnet run --project example -- inhouse SONG_ID              the in-house helper's example
 using System;
@@ -17,6 +18,9 @@ namespace Example
             string mode = args.Length > 0 ? args[0] : "gameplay";
             switch (mode)
             {
+                case "gameplay":
+                    RunGameplay(args.Length > 1 ? float.Parse(args[1]) : 8f);
+                    break;
                 case "acm":
                     RunContentSdk(args[1], args[2], args.Length > 3 ? float.Parse(args[3]) : 1f);
                     break;
@@ -24,11 +28,28 @@ namespace Example
                     RunInHouseHelper(args[1]);
                     break;
                 default:
-                    Console.Error.WriteLine("usage: acm KEY SONG_ID [SECONDS] | inhouse SONG_ID");
+                    Console.Error.WriteLine("usage: [gameplay SECONDS] | acm KEY SONG_ID [SECONDS] | inhouse SONG_ID");
                     return 2;
             }
             EngineHost.Quit();
             return 0;
+        }
+
+        /// <summary>
+        /// Builds the gameplay scene, runs the player loop for the given seconds, then prints the
+        /// loading screen's outcome.
+        /// </summary>
+        private static void RunGameplay(float seconds)
+        {
+            LoadingGamePlayCtrl loading = Scenes.BuildGameplay();
+            EngineHost.Run(seconds);
+            InfiniteTrack track = loading.infiniteTrack;
+            Console.WriteLine("message: " + loading.progressBarMessage.text);
+            Console.WriteLine("retry button shown: " + loading.btnRetry.activeSelf);
+            Console.WriteLine("track notes: " + track.Notes.Count + ", obstacles: " + track.Obstacles.Count + ", theme: " + track.ThemeIdCurrent);
+            Console.WriteLine("music playing: " + track.GetComponent<AudioSource>().isPlaying);
+            Console.WriteLine("tapping enabled: " + loading.tapGesture.enabled);
+            Console.WriteLine("loading canvas shown: " + loading.myCanvas.enabled);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Evvezo.Data;
 using Evvezo.Utils;
+using RenbeVik.GMConsole;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +9,6 @@ using UnityEngine.UI;
 using Evvezo.PianoVirtual;
 using Evvezo.Acm;
 using Evvezo.GameLobby;
-using AppsFlyerSDK;
 
 public class LoadingGamePlayCtrl : MonoBehaviour {
     [Header("ProgressBar")]
