@@ -4,6 +4,7 @@
 //   dotnet run --project example [-- gameplay SECONDS]               the game's start: the loading screen
 //   dotnet run --project example -- acm KEY SONG_ID [SECONDS]    the content SDK's example
 //   dotnet run --project example -- inhouse SONG_ID              the in-house helper's example
+//   dotnet run --project example -- friends [SECONDS]            the friends board
 using System;
 using Evvezo.ACM;
 using Evvezo.Acm;
@@ -24,11 +25,14 @@ namespace Example
                 case "acm":
                     RunContentSdk(args[1], args[2], args.Length > 3 ? float.Parse(args[3]) : 1f);
                     break;
+                case "friends":
+                    RunFriendBoard(args.Length > 1 ? float.Parse(args[1]) : 1f);
+                    break;
                 case "inhouse":
                     RunInHouseHelper(args[1]);
                     break;
                 default:
-                    Console.Error.WriteLine("usage: [gameplay SECONDS] | acm KEY SONG_ID [SECONDS] | inhouse SONG_ID");
+                    Console.Error.WriteLine("usage: [gameplay SECONDS] | acm KEY SONG_ID [SECONDS] | inhouse SONG_ID | friends [SECONDS]");
                     return 2;
             }
             EngineHost.Quit();
@@ -50,6 +54,18 @@ namespace Example
             Console.WriteLine("music playing: " + track.GetComponent<AudioSource>().isPlaying);
             Console.WriteLine("tapping enabled: " + loading.tapGesture.enabled);
             Console.WriteLine("loading canvas shown: " + loading.myCanvas.enabled);
+        }
+
+        /// <summary>
+        /// Adds the friends board and calls OnShow as its button would, runs the player loop for the
+        /// given seconds, then prints the friends' ids that the board holds.
+        /// </summary>
+        private static void RunFriendBoard(float seconds)
+        {
+            FriendBoard board = EngineHost.AddSceneObject<FriendBoard>("FriendBoard");
+            board.OnShow();
+            EngineHost.Run(seconds);
+            Console.WriteLine("friends: " + string.Join(", ", Scenes.FriendIds(board)));
         }
 
         /// <summary>

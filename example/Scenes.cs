@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using Evvezo.Acm;
 using Evvezo.GameLobby;
@@ -75,6 +76,15 @@ namespace Example
         private static void Serialize(object component, string field, object value)
         {
             component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+        }
+    
+        /// <summary>
+        /// The ids that the board holds (its private list, as the editor's inspector shows it).
+        /// </summary>
+        public static List<string> FriendIds(FriendBoard board)
+        {
+            var ids = (List<string>)typeof(FriendBoard).GetField("listFriend", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
+            return ids ?? new List<string>();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evvezo.Utils;
+using RenbeVik.GMConsole;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
