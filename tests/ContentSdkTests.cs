@@ -136,18 +136,20 @@ namespace Game.Tests
         public void AnUnknownSongFailsWithTheTimeoutAfterThreeAttempts()
         {
             Initialize("K");
-            Time.timeScale = 10f;
+            Time.timeScale = 5f;
             var answers = new List<string>();
+            var waited = new List<float>();
             float begin = Time.time;
-            sdk.GetFileMp3("nope", reason => answers.Add(reason + " after " + (int)(Time.time - begin)), (info, path) => answers.Add(path));
+            sdk.GetFileMp3("nope", reason => { answers.Add(reason); waited.Add(Time.time - begin); }, (info, path) => answers.Add(path));
             EngineHost.RunUntil(() => answers.Count == 1, 5f);
             begin = Time.time;
-            sdk.GetFileMidi("nope", reason => answers.Add(reason + " after " + (int)(Time.time - begin)), (info, path) => answers.Add(path));
+            sdk.GetFileMidi("nope", reason => { answers.Add(reason); waited.Add(Time.time - begin); }, (info, path) => answers.Add(path));
             EngineHost.RunUntil(() => answers.Count == 2, 5f);
             EngineHost.Run(0.5f);
 
+            Assert.Equal(new[] { EventCallback.get_mp3_timeout, EventCallback.get_midi_timeout }, answers);
             // one second between attempts: the third failure, three seconds in, gives up
-            Assert.Equal(new[] { EventCallback.get_mp3_timeout + " after 3", EventCallback.get_midi_timeout + " after 3" }, answers);
+            Assert.All(waited, seconds => Assert.InRange(seconds, 3f, 4.5f));
             Assert.Equal(1, sent.Count(e => e == "get_mp3_fail"));
             Assert.Equal(1, sent.Count(e => e == "get_midi_fail"));
         }

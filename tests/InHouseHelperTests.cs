@@ -82,7 +82,7 @@ namespace Game.Tests
         public void AMissingFileIsAskedForEveryTwoSecondsThenFailsOnce()
         {
             Initialize();
-            Time.timeScale = 10f;
+            Time.timeScale = 5f;
             int fails = 0;
             float failedAt = 0;
             float begin = Time.time;
