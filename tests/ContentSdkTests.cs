@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using Evvezo.ACM;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -17,42 +16,27 @@ namespace Game.Tests
     /// ACMSDK against the content server replacement, reached through the proxy as the code's own
     /// hosts.
     /// </summary>
-    public class ContentSdkTests : EngineTest
+    public class ContentSdkTests : ContentServerTest
     {
         private static readonly byte[] Mp3 = { 0xFF, 0xFB, 0x90, 0x64, 1, 2, 3 };
         private static readonly byte[] Midi = { 0x4D, 0x54, 0x68, 0x64, 9, 9 };
-        private readonly string root;
-        private readonly int port;
-        private readonly IWebProxy previousProxy = HttpClient.DefaultProxy;
         private readonly List<string> sent = new List<string>();
-        private WebApplication server;
         private ACMSDK sdk;
 
         public ContentSdkTests()
         {
-            root = Path.Combine(DataPath, "server");
-            var config = Path.Combine(root, "ACS", "Config", "v2", "K");
+            var config = Path.Combine(Root, "ACS", "Config", "v2", "K");
             Directory.CreateDirectory(config);
-            Directory.CreateDirectory(Path.Combine(root, "acm"));
+            Directory.CreateDirectory(Path.Combine(Root, "acm"));
             File.WriteAllText(Path.Combine(config, "ACM_Config.json"),
                 "{\"bundle_id\":\"com.example.musicgame\",\"url_api\":\"http://content-storage.example/initEvent\",\"data\":[" +
                 Song("s1") + "," + Song("s2") + "]}");
             foreach (var song in new[] { "s1", "s2" })
             {
-                File.WriteAllBytes(Path.Combine(root, "acm", song + ".mp3"), Mp3);
-                File.WriteAllBytes(Path.Combine(root, "acm", song + ".mid"), Midi);
+                File.WriteAllBytes(Path.Combine(Root, "acm", song + ".mp3"), Mp3);
+                File.WriteAllBytes(Path.Combine(Root, "acm", song + ".mid"), Midi);
             }
-            port = BuildTests.FreePort();
-            server = ContentServer.Server.Start(root, "http://127.0.0.1:" + port);
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
             StartProcess();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            HttpClient.DefaultProxy = previousProxy;
-            server.StopAsync().Wait();
         }
 
         private static string Song(string id)
@@ -89,7 +73,7 @@ namespace Game.Tests
 
         private string[] Events()
         {
-            var file = Path.Combine(root, "events.jsonl");
+            var file = Path.Combine(Root, "events.jsonl");
             return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
         }
 
@@ -183,12 +167,12 @@ namespace Game.Tests
         public void ReportsQueuedWhileTheServerIsDownAreResentByTheNextPass()
         {
             Initialize("K");
-            server.StopAsync().Wait();
+            StopServer();
             sdk.SendEventSongStart("s1", 3, "free");
             EngineHost.Run(1f);
             Assert.DoesNotContain(Events(), e => e.Contains("\"song_start\""));
 
-            server = ContentServer.Server.Start(root, "http://127.0.0.1:" + port);
+            StartServer();
             Time.timeScale = 60f;
             Assert.True(EngineHost.RunUntil(() => Events().Any(e => e.Contains("\"song_start\"") && e.Contains("[\"s1a\",\"s1b\"]")), 5f));
         }

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using Evvezo.Data;
 using Evvezo.PianoVirtual;
 using Example;
-using Microsoft.AspNetCore.Builder;
 using NAudio.Midi;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,36 +15,26 @@ namespace Game.Tests
     /// <summary>
     /// The gameplay scene as the example builds it, loading each kind of song.
     /// </summary>
-    public class LoadingScreenTests : EngineTest
+    public class LoadingScreenTests : ContentServerTest
     {
         private static readonly string Bundled = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        private readonly IWebProxy previousProxy = HttpClient.DefaultProxy;
-        private readonly string root;
-        private readonly int port;
-        private WebApplication server;
         private LoadingGamePlayCtrl loading;
 
         public LoadingScreenTests()
         {
-            root = Path.Combine(DataPath, "server");
-            Directory.CreateDirectory(Path.Combine(root, "songs"));
-            Directory.CreateDirectory(Path.Combine(root, "acm"));
-            File.Copy(Path.Combine(Bundled, "song1.mp3"), Path.Combine(root, "songs", "song2.mp3"));
-            File.Copy(Path.Combine(Bundled, "song1.mid"), Path.Combine(root, "songs", "song2.mid"));
-            File.Copy(Path.Combine(Bundled, "song1.mp3"), Path.Combine(root, "acm", "s1.mp3"));
-            File.Copy(Path.Combine(Bundled, "song1.mid"), Path.Combine(root, "acm", "s1.mid"));
-            Environment.SetEnvironmentVariable("ACM_CONTENT_DIR", Path.Combine(root, "acm"));
-            port = BuildTests.FreePort();
-            server = ContentServer.Server.Start(root, "http://127.0.0.1:" + port);
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+            Directory.CreateDirectory(Path.Combine(Root, "songs"));
+            Directory.CreateDirectory(Path.Combine(Root, "acm"));
+            File.Copy(Path.Combine(Bundled, "song1.mp3"), Path.Combine(Root, "songs", "song2.mp3"));
+            File.Copy(Path.Combine(Bundled, "song1.mid"), Path.Combine(Root, "songs", "song2.mid"));
+            File.Copy(Path.Combine(Bundled, "song1.mp3"), Path.Combine(Root, "acm", "s1.mp3"));
+            File.Copy(Path.Combine(Bundled, "song1.mid"), Path.Combine(Root, "acm", "s1.mid"));
+            Environment.SetEnvironmentVariable("ACM_CONTENT_DIR", Path.Combine(Root, "acm"));
         }
 
         public override void Dispose()
         {
             base.Dispose();
             Environment.SetEnvironmentVariable("ACM_CONTENT_DIR", null);
-            HttpClient.DefaultProxy = previousProxy;
-            server.StopAsync().Wait();
         }
 
         /// <summary>
@@ -88,11 +75,11 @@ namespace Game.Tests
         {
             Assert.True(Play(2));
             AssertPlaying(40);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(root, "songs", "song2.mid")), File.ReadAllBytes(Path.Combine(DataPath, "song2.mid")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Root, "songs", "song2.mid")), File.ReadAllBytes(Path.Combine(DataPath, "song2.mid")));
             Assert.True(File.Exists(Path.Combine(DataPath, "song2.mp3")));
 
             EngineHost.Quit();
-            server.StopAsync().Wait();
+            StopServer();
             Assert.True(Play(2));
             AssertPlaying(40);
         }

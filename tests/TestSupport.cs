@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +37,44 @@ namespace Game.Tests
             catch (IOException)
             {
             }
+        }
+    }
+
+    /// <summary>
+    /// The content server replacement on 127.0.0.1, serving Root; every request goes through it as
+    /// the proxy, so the code's own hosts reach it unchanged.
+    /// </summary>
+    public abstract class ContentServerTest : EngineTest
+    {
+        protected readonly string Root;
+        private readonly int port = BuildTests.FreePort();
+        private readonly IWebProxy previousProxy = HttpClient.DefaultProxy;
+        private WebApplication server;
+
+        protected ContentServerTest()
+        {
+            Root = Path.Combine(DataPath, "server");
+            Directory.CreateDirectory(Root);
+            StartServer();
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+        }
+
+        /// <summary>Starts the server again on the same port.</summary>
+        protected void StartServer()
+        {
+            server = ContentServer.Server.Start(Root, "http://127.0.0.1:" + port);
+        }
+
+        protected void StopServer()
+        {
+            server.StopAsync().Wait();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            HttpClient.DefaultProxy = previousProxy;
+            StopServer();
         }
     }
 }

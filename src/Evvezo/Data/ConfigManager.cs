@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Evvezo.ACM;
 using RenbeVik.GMConsole;
 using UnityEngine;
 
@@ -55,12 +56,12 @@ namespace Evvezo.Data
 
         public string GetAudioFileName()
         {
-            return FileName(urlSongData);
+            return Utilities.GetLocalFileName(urlSongData);
         }
 
         public string GetNoteDataName()
         {
-            return FileName(urlNoteData);
+            return Utilities.GetLocalFileName(urlNoteData);
         }
 
         /// <summary>
@@ -84,12 +85,6 @@ namespace Evvezo.Data
             }
             string path = Path.Combine(Application.streamingAssetsPath, fileName);
             return path.Contains("://") ? path : "file://" + path;
-        }
-
-        private static string FileName(string url)
-        {
-            string path = url.Split('?')[0];
-            return path.Substring(path.LastIndexOf('/') + 1);
         }
     }
 
