@@ -64,6 +64,17 @@ namespace Game.Tests
             Assert.IsType<InHouseAcm>(helper.GetAdsProvider("ACM"));
             Assert.Null(helper.GetAdsProvider("other"));
             Assert.Equal(new[] { "[ACMManager] activeUnity(" + helper.GetAdsId() + ";MusicGame;;)" }, SdkCalls("activeUnity"));
+            Assert.Same(InHouseEventCallback.Instance, InHouseEventCallback.Instance);
+        }
+
+        [Fact]
+        public void AnInstanceReadBeforeTheSceneObjectWakesIsAWorkingHelper()
+        {
+            EngineHost.Quit();
+            Initialize();
+            Scenes.AddInHouseAcmHelper();
+            EngineHost.Frame();
+            Assert.True(InHouseAcmHelper.Instance.IsAdsProviderInitialized("ACM"));
         }
 
         [Fact]
@@ -94,6 +105,27 @@ namespace Game.Tests
             // the first request, then MAX_RETRY_CONNECT (5) more, two seconds apart
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }.Select(i => "[ACMManager] getFileMidi(nope, " + i + ")"), SdkCalls("getFileMidi"));
             Assert.InRange(failedAt, 12f, 18f);
+        }
+
+        [Fact]
+        public void ANewRequestWhileARetryWaitsTakesItsPlace()
+        {
+            Initialize();
+            Time.timeScale = 10f;
+            int fails = 0;
+            helper.GetFileMp3("nope", "Nope", () => fails++, path => { });
+            EngineHost.RunUntil(() => console.ToString().Contains("mp3_success^"), 5f);
+            helper.GetFileMp3("nope", "Nope", () => fails++, path => { });
+            EngineHost.RunUntil(() => fails == 1, 10f);
+            helper.GetFileMidi("nope", () => fails++, path => { });
+            EngineHost.RunUntil(() => console.ToString().Contains("midi_success^"), 5f);
+            helper.GetFileMidi("nope", () => fails++, path => { });
+            EngineHost.RunUntil(() => fails == 2, 10f);
+            EngineHost.Run(0.5f);
+
+            Assert.Equal(2, fails);
+            Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, 5 }.Select(i => "[ACMManager] getFileMp3(nope, Nope, " + i + ")"), SdkCalls("getFileMp3"));
+            Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, 5 }.Select(i => "[ACMManager] getFileMidi(nope, " + i + ")"), SdkCalls("getFileMidi"));
         }
 
         [Fact]

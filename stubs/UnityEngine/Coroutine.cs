@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -43,17 +42,17 @@ namespace UnityEngine
         private object waitingFor;
         private float resumeAt;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             Owner = owner;
             Root = routine;
             stack.Push(routine);
-            var match = Regex.Match(routine.GetType().Name, "^<(.+)>d__");
-            MethodName = match.Success ? match.Groups[1].Value : routine.GetType().Name;
+            MethodName = methodName;
         }
 
         internal MonoBehaviour Owner { get; }
         internal IEnumerator Root { get; }
+        /// <summary>The method name it was started by, or null when started from an IEnumerator.</summary>
         internal string MethodName { get; }
         internal bool Done { get; private set; }
 

@@ -90,7 +90,14 @@ namespace UnityEngine
             }
             foreach (var action in actions)
             {
-                action();
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.ToString());
+                }
             }
 
             var behaviours = Objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
@@ -259,9 +266,13 @@ namespace UnityEngine
             return Objects.Where(o => o.activeSelf).SelectMany(o => o.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            var coroutine = new Coroutine(owner, routine);
+            if (owner == null)
+            {
+                throw new NullReferenceException("StartCoroutine on a behaviour with no native object");
+            }
+            var coroutine = new Coroutine(owner, routine, methodName);
             coroutines.Add(coroutine);
             coroutine.Step();
             return coroutine;

@@ -19,11 +19,14 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        /// <summary>As in Unity, a destroyed object compares equal to null.</summary>
+        /// <summary>
+        /// As in Unity, an object with no native object compares equal to null: a destroyed one, or a
+        /// component made with `new` instead of AddComponent.
+        /// </summary>
         public static bool operator ==(Object a, Object b)
         {
-            bool aNull = ReferenceEquals(a, null) || a.destroyed;
-            bool bNull = ReferenceEquals(b, null) || b.destroyed;
+            bool aNull = ReferenceEquals(a, null) || !a.HasNativeObject;
+            bool bNull = ReferenceEquals(b, null) || !b.HasNativeObject;
             if (aNull || bNull)
             {
                 return aNull && bNull;
@@ -34,6 +37,11 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b)
         {
             return !(a == b);
+        }
+
+        internal virtual bool HasNativeObject
+        {
+            get { return !destroyed; }
         }
 
         public static void Destroy(Object obj)
@@ -173,6 +181,11 @@ namespace UnityEngine
         {
             return gameObject != null ? gameObject.GetComponent<T>() : default(T);
         }
+
+        internal override bool HasNativeObject
+        {
+            get { return base.HasNativeObject && !ReferenceEquals(gameObject, null); }
+        }
     }
 
     public class Behaviour : Component
@@ -216,9 +229,17 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
 
+        /// <summary>A behaviour made with `new` has no native object: as in Unity, this throws.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return EngineHost.StartCoroutine(this, routine);
+            return EngineHost.StartCoroutine(this, routine, null);
+        }
+
+        /// <summary>Runs this behaviour's iterator method of that name as a coroutine.</summary>
+        public Coroutine StartCoroutine(string methodName)
+        {
+            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return EngineHost.StartCoroutine(this, (IEnumerator)method.Invoke(this, null), methodName);
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -226,7 +247,7 @@ namespace UnityEngine
             EngineHost.StopCoroutine(this, c => ReferenceEquals(c.Root, routine));
         }
 
-        /// <summary>Stops this behaviour's coroutines running the iterator method of that name.</summary>
+        /// <summary>As in Unity, stops only the coroutines that StartCoroutine(string) started by that name.</summary>
         public void StopCoroutine(string methodName)
         {
             EngineHost.StopCoroutine(this, c => c.MethodName == methodName);

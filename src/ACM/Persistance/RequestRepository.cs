@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ACM.Persistance.Entities;
 
 namespace ACM.Persistance.Repositories
@@ -42,6 +43,20 @@ namespace ACM.Persistance.Repositories
             entity.Id = ++lastId;
             dao.Insert(entity);
             TEntities.Enqueue(entity);
+        }
+
+        /// <summary>
+        /// Removes that report wherever it stands in the queue; one already gone is skipped.
+        /// </summary>
+        public void Remove(RequestEntity entity)
+        {
+            RequestEntity[] rest = TEntities.Where(queued => queued.Id != entity.Id).ToArray();
+            TEntities.Clear();
+            foreach (RequestEntity queued in rest)
+            {
+                TEntities.Enqueue(queued);
+            }
+            dao.Delete(entity.Id);
         }
 
         public RequestEntity Dequeue()

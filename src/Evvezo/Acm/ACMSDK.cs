@@ -169,11 +169,11 @@ namespace Evvezo.ACM
                             reqModel.Json,
                             delegate (UnityEngine.Networking.UnityWebRequest callback) 
                             {
-                            // A non-null response removes the head of the queue. This matches the
-                            // report just sent only because reports go out in queue order.
+                            // A non-null response removes the report just sent; a failed one stays
+                            // queued for the next pass.
                             if (callback != null)
                             {
-                                requestRepo.Dequeue();
+                                requestRepo.Remove(reqModel);
                             }
                         }));
                     }
@@ -196,18 +196,17 @@ namespace Evvezo.ACM
             OnTrace("Initialize with key " + key);
             keyAcm = key;
             urlGetConfig = string.Format("{0}{1}{2}/ACM_Config.json", HOST, VERSION, keyAcm);
+            OnEventInitFail = onInitFail;
+            OnEventInitSuccess = onInitSuccess;
 
             if (string.IsNullOrEmpty(keyAcm))
             {
-                // With no key, the cached in-house config is returned at once. The caller's
-                // callbacks are not stored on this path, so they are not invoked.
+                // With no key, the cached in-house config is returned at once through the
+                // caller's callbacks.
                 OnCompleteInit(Share.GetInHouseAcmInitConfig(), EventCallback.getConfigKeyUrlNull);
             }
             else
             {
-                OnEventInitFail = onInitFail;
-                OnEventInitSuccess = onInitSuccess;
-
                 // The 15 s timeout starts before the request. OnCompleteInit stops it whichever
                 // way the request ends.
                 StartTimeOutGetFileConfigCoroutine();
@@ -478,9 +477,9 @@ namespace Evvezo.ACM
                     }
                     else
                     {
-                        // A download error goes back through the failure path, so it uses the same
-                        // retry limit as a provider failure.
-                        GetFileMp3Complete(false, "Failed to download mp3 file. " + resultCallback.error);
+                        // A download error or a missing result goes back through the failure path, so
+                        // it uses the same retry limit as a provider failure.
+                        GetFileMp3Complete(false, "Failed to download mp3 file. " + resultCallback?.error);
                     }
                 }, delegate (float progress)
                 {
@@ -570,8 +569,8 @@ namespace Evvezo.ACM
 
             if (OnEventGetFileMidiSuccess != null)
             {
-                // Progress is reported as 1 plus the sum of every positive progress value
-                // received. Example: updates 0.2 then 0.5 report 1.2 then 1.7.
+                // Progress is reported as 1 plus the current progress. Example: updates 0.2 then
+                // 0.5 report 1.2 then 1.5.
                 float progressBar = 1f;
                 string urlFilePath = Utilities.GetLocalSongFilePath(urlFile);
 
@@ -614,7 +613,7 @@ namespace Evvezo.ACM
                     }
                     else
                     {
-                        GetFileMidiComplete(false, "Failed to download midi file. " + resultCallback.error);
+                        GetFileMidiComplete(false, "Failed to download midi file. " + resultCallback?.error);
                     }
                 }, delegate (float progress)
                 {
@@ -622,8 +621,7 @@ namespace Evvezo.ACM
                     {
                         if (progress > 0)
                         {
-                            progressBar += progress;
-                            OnEventPercentDownload(progressBar);
+                            OnEventPercentDownload(progressBar + progress);
                         }
                     }
 

@@ -82,10 +82,10 @@ namespace Evvezo.ACM
         {
             // A non-success HTTP status throws WebException here, so Status is only updated when a
             // response arrives.
-            HttpWebResponse response = (HttpWebResponse)this.request.GetResponse();
+            using HttpWebResponse response = (HttpWebResponse)this.request.GetResponse();
             Status = response.StatusDescription;
             dataStream = response.GetResponseStream();
-            StreamReader reader = new StreamReader(dataStream);
+            using StreamReader reader = new StreamReader(dataStream);
             string responseFromServer = reader.ReadToEnd();
             reader.Close();
             dataStream.Close();

@@ -6,7 +6,8 @@ public class EventCallback :  MonoBehaviour
 {
     public static EventCallback instance;
     /// <summary>
-    /// Returns the static instance and creates one on first access when none is assigned.
+    /// Returns the static instance and creates one on its own object on first access when none is
+    /// assigned.
     /// </summary>
     public static EventCallback Instance
     {
@@ -14,7 +15,7 @@ public class EventCallback :  MonoBehaviour
         {
             if (instance == null)
             {
-                instance = new EventCallback();
+                instance = new GameObject("EventCallback").AddComponent<EventCallback>();
             }
             return instance;
         }

@@ -34,7 +34,7 @@ namespace Evvezo.ACM
         public string GetPlatform()
         {
             string returnPlatform = string.Empty;
-#if UNITY_STANDALONE_WINDOWS
+#if UNITY_STANDALONE_WIN
             returnPlatform = "PC";
 #elif UNITY_STANDALONE_OSX
         returnPlatform = "OSX";

@@ -47,8 +47,8 @@ namespace Evvezo.Acm
             testPugin.CallStatic("setCurrentVersion", Application.version);
         }
         /// <summary>
-        /// Any exception from the Java call is caught and ignored, and initialized still becomes
-        /// true afterwards.
+        /// An exception from the Java call is logged and ends the coroutine, so initialized stays
+        /// false.
         /// </summary>
         public override IEnumerator Initialize(string final)
         {
@@ -63,7 +63,8 @@ namespace Evvezo.Acm
             }
             catch (Exception e)
             {
-
+                Debug.LogError("[ACM: ] Init failed " + e);
+                yield break;
             }
             finally
             {

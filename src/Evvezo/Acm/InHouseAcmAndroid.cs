@@ -57,18 +57,18 @@ namespace Evvezo.Acm
             {
                 Debug.Log("[ACM: ] Init ");
                 javaClass = new AndroidJavaClass(PackageClassName);
-                // Any exception from the Java call is swallowed, so a failed start still reaches
-                // the lines below and sets initialized to true.
+                // An exception from the Java call is logged and ends the coroutine, so a failed
+                // start leaves initialized false.
                 javaClass.CallStatic<int>("activeUnity", final);
             }
             catch (System.Exception ex)
             {
-
+                Debug.LogError("[ACM: ] Init failed " + ex);
+                yield break;
             }
 
             OnEnabled();
-            // IsInitReady reports this flag, which only says Initialize ran past the try block,
-            // not that the SDK started.
+            // IsInitReady reports this flag, set only once the Java start call returned.
             initialized = true;
 
             // The one-second wait happens after the flag is set, so a caller that yields on this

@@ -64,7 +64,11 @@ namespace Evvezo.Acm
             {
                 if (instance == null)
                 {
-                    instance = new InHouseAcmHelper();
+                    instance = FindObjectOfType<InHouseAcmHelper>();
+                }
+                if (instance == null)
+                {
+                    instance = new GameObject("InHouseAcmHelper").AddComponent<InHouseAcmHelper>();
                 }
                 return instance;
             }
@@ -146,18 +150,18 @@ namespace Evvezo.Acm
 
         private void ActiveEventAction(string final, Action<InHouseAcmInitConfig, string> onInitComplete)
         {
-            // Handlers are added with +=, so every further call adds another subscription to each
+            // Handlers are assigned, not added, so a further call keeps one subscription on each
             // provider.
             EventInitSuccess = onInitComplete;
 
             foreach (InHouseAcmProvider adsProvider in this.acmProvidersMap.Values)
             {
-                adsProvider.OnInitFail += this.OnInitFail;
-                adsProvider.OnInitSuccess += this.OnInitComplete;
-                adsProvider.OnGetFileMp3Fail += this.OnGetFileMp3Fail;
-                adsProvider.OnGetFileMp3Success += this.OnGetFileMp3Success;
-                adsProvider.OnGetFileMidiFail += this.OnGetFileMidiFail;
-                adsProvider.OnGetFileMidiSuccess += this.OnGetFileMidiSuccess;
+                adsProvider.OnInitFail = this.OnInitFail;
+                adsProvider.OnInitSuccess = this.OnInitComplete;
+                adsProvider.OnGetFileMp3Fail = this.OnGetFileMp3Fail;
+                adsProvider.OnGetFileMp3Success = this.OnGetFileMp3Success;
+                adsProvider.OnGetFileMidiFail = this.OnGetFileMidiFail;
+                adsProvider.OnGetFileMidiSuccess = this.OnGetFileMidiSuccess;
                 StartCoroutine(adsProvider.Initialize(final));
             }
         }
@@ -322,7 +326,7 @@ namespace Evvezo.Acm
                 if (this.EventGetFileMp3Fail != null)
                 {
                     StopCoroutine("TimeOutGetFileMp3");
-                    StartCoroutine(TimeOutGetFileMp3());   
+                    StartCoroutine("TimeOutGetFileMp3");   
                 }
             }
         }
@@ -370,7 +374,7 @@ namespace Evvezo.Acm
                 if (this.EventGetFileMidiFail != null)
                 {
                     StopCoroutine("TimeOutGetFileMidi");
-                    StartCoroutine(TimeOutGetFileMidi());
+                    StartCoroutine("TimeOutGetFileMidi");
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace Evvezo.Acm
             {
                 if (instance == null)
                 {
-                    instance = new InHouseEventCallback();
+                    instance = new GameObject("InHouseEventCallback").AddComponent<InHouseEventCallback>();
                 }
                 return instance;
             }
