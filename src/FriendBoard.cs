@@ -58,7 +58,7 @@ public class FriendBoard : MonoBehaviour
                 }
                 catch (Exception)
                 {
-                    onComplete?.Invoke(true);
+                    onComplete?.Invoke(false);
                 }
             }
             else

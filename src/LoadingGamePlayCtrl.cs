@@ -162,6 +162,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
     }
 
     private void OnCompleteMp3Fail() {
+        ShowMessageLoading(false, SingletonMono<CyraraLocalization>.Instance.GetString(101));
     }
 
     private void OnCompleteMp3Success(string path) {
@@ -246,6 +247,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
                             notesData = resSuccess;
                             PrepareGamePlay();
                         }, resError => {
+                            ShowMessageLoading(false, SingletonMono<CyraraLocalization>.Instance.GetString(103));
                             Debug.LogError("Error load midi data from binaryNoteData: ERROR:" + resError);
                         });
                     } else {
@@ -271,6 +273,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
     }
 
     private void OnCompleteMidiFail() {
+        ShowMessageLoading(false, SingletonMono<CyraraLocalization>.Instance.GetString(103));
     }
 
     private void OnCompleteMidiSuccess(string path) {
@@ -290,6 +293,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
                         notesData = ConvertLinePercent(configSongItem.NotePercentage, songs);
                         PrepareGamePlay();
                     }, resError => {
+                        ShowMessageLoading(false, SingletonMono<CyraraLocalization>.Instance.GetString(103));
                         Debug.LogError("Error load midi data from binaryNoteData: ERROR:" + resError);
                     });
                 } else {

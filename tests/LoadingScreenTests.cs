@@ -42,10 +42,15 @@ namespace Game.Tests
         /// </summary>
         private bool Play(long song)
         {
+            Build(song);
+            return EngineHost.RunUntil(() => !loading.myCanvas.enabled, 10f);
+        }
+
+        private void Build(long song)
+        {
             File.WriteAllText(Path.Combine(DataPath, PlayerDataService.FILE_NAME), "{\"settingPlayerData\":{\"song\":" + song + ",\"ball\":2,\"road\":2}}");
             loading = Scenes.BuildGameplay();
             Time.timeScale = 10f;
-            return EngineHost.RunUntil(() => !loading.myCanvas.enabled, 10f);
         }
 
         private void AssertPlaying(int notes)
@@ -95,6 +100,28 @@ namespace Game.Tests
             Assert.Equal(6, line.Count);
             AssertPlaying(5);
             Assert.Equal(line.Take(5).Select(n => n.time), loading.infiniteTrack.Notes.Select(n => n.time));
+        }
+
+        [Fact]
+        public void AnAcmSongWhoseFilesTheServiceLacksShowsRetryAndRedownloadFetchesThem()
+        {
+            string mp3 = Path.Combine(Root, "acm", "s1.mp3");
+            string midi = Path.Combine(Root, "acm", "s1.mid");
+            File.Move(mp3, mp3 + ".away");
+            File.Move(midi, midi + ".away");
+            Build(3);
+            Assert.True(EngineHost.RunUntil(() => loading.btnRetry.activeSelf, 10f));
+            Assert.Equal(CyraraLocalization.Instance.GetString(101), loading.progressBarMessage.text);
+
+            File.Move(mp3 + ".away", mp3);
+            loading.Redownload();
+            Assert.True(EngineHost.RunUntil(() => loading.btnRetry.activeSelf, 10f));
+            Assert.Equal(CyraraLocalization.Instance.GetString(103), loading.progressBarMessage.text);
+
+            File.Move(midi + ".away", midi);
+            loading.Redownload();
+            Assert.True(EngineHost.RunUntil(() => !loading.myCanvas.enabled, 10f));
+            AssertPlaying(5);
         }
 
         [Fact]

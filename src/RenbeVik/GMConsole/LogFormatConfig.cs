@@ -10,7 +10,7 @@ namespace RenbeVik.GMConsole
     public class LogFormatConfig : IEquatable<LogFormatConfig>
     {
         public bool datetime;
-        public string dateTimeFormat = "dd/MM/yy hh:mm";
+        public string dateTimeFormat = "dd/MM/yy HH:mm";
         public bool sender = true;
         public bool type;
 
