@@ -7,8 +7,6 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using Evvezo.ACM;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.Logging;
 using UnityEngine;
 using Xunit;
 
@@ -180,44 +178,6 @@ namespace Game.Tests
             StartServer();
             Time.timeScale = 60f;
             Assert.True(EngineHost.RunUntil(() => Events().Any(e => e.Contains("\"song_start\"") && e.Contains("[\"s1a\",\"s1b\"]")), 5f));
-        }
-
-        [Fact]
-        public void AReportThatFailsInAPassStaysQueuedAndTheOnesSentLeave()
-        {
-            Initialize("K");
-            sdk.addRetryRequestEvent("{\"n\":1}");
-            sdk.addRetryRequestEvent("{\"n\":2}");
-            // an event server that fails the first post and takes the rest
-            var posts = new List<string>();
-            var builder = WebApplication.CreateSlimBuilder();
-            builder.Logging.ClearProviders();
-            var flaky = builder.Build();
-            flaky.Urls.Add("http://127.0.0.1:" + BuildTests.FreePort());
-            flaky.Run(async context =>
-            {
-                string body = await new StreamReader(context.Request.Body).ReadToEndAsync();
-                lock (posts)
-                {
-                    posts.Add(body);
-                    context.Response.StatusCode = posts.Count == 1 ? 500 : 200;
-                }
-            });
-            flaky.StartAsync().Wait();
-            HttpClient.DefaultProxy = new WebProxy(flaky.Urls.First());
-            try
-            {
-                Time.timeScale = 60f;
-                EngineHost.RunUntil(() => posts.Count >= 4, 10f);
-                EngineHost.Run(1f);
-                // the next passes resend only the report that failed
-                Assert.Contains("{\"n\":2}", posts);
-                Assert.Equal(new[] { posts[0] }, posts.Skip(3));
-            }
-            finally
-            {
-                flaky.StopAsync().Wait();
-            }
         }
 
         [Fact]

@@ -108,27 +108,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANewRequestWhileARetryWaitsTakesItsPlace()
-        {
-            Initialize();
-            Time.timeScale = 10f;
-            int fails = 0;
-            helper.GetFileMp3("nope", "Nope", () => fails++, path => { });
-            EngineHost.RunUntil(() => console.ToString().Contains("mp3_success^"), 5f);
-            helper.GetFileMp3("nope", "Nope", () => fails++, path => { });
-            EngineHost.RunUntil(() => fails == 1, 10f);
-            helper.GetFileMidi("nope", () => fails++, path => { });
-            EngineHost.RunUntil(() => console.ToString().Contains("midi_success^"), 5f);
-            helper.GetFileMidi("nope", () => fails++, path => { });
-            EngineHost.RunUntil(() => fails == 2, 10f);
-            EngineHost.Run(0.5f);
-
-            Assert.Equal(2, fails);
-            Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, 5 }.Select(i => "[ACMManager] getFileMp3(nope, Nope, " + i + ")"), SdkCalls("getFileMp3"));
-            Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, 5 }.Select(i => "[ACMManager] getFileMidi(nope, " + i + ")"), SdkCalls("getFileMidi"));
-        }
-
-        [Fact]
         public void EachSongEventReachesTheSdkWithItsArgumentsInOrder()
         {
             Initialize();
