@@ -198,7 +198,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
         byte[] binaryNoteData = null;
         if (string.Compare(songItem.AcmId, "0") == 0) {
             // Not use Acm
-            LoadMiniNoAcm(songItem, midiFilePath, binaryNoteData);
+            LoadMidiNoAcm(songItem, midiFilePath, binaryNoteData);
         }
         else {
             binaryNoteData = FileUtilities.LoadFile(songItem.GetLocalNoteDataPath());
@@ -215,7 +215,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
         }
     }
 
-    private void LoadMiniNoAcm(ConfigSongItem songItem, string noteUrl, byte[] binaryNoteData) {
+    private void LoadMidiNoAcm(ConfigSongItem songItem, string noteUrl, byte[] binaryNoteData) {
         if (!songItem.isLocal) {
             binaryNoteData = FileUtilities.LoadFile(songItem.GetLocalNoteDataPath());
             if (binaryNoteData == null) {
@@ -289,8 +289,8 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
                     NoteGeneration.LoadFileContent(binaryNoteData, ConvertTab(configSongItem.Tab), resSuccess => {
                         // The lane filter runs before the share filter, so the percentage applies
                         // only to notes on the chosen lane.
-                        List<NoteData> songs = ConvertLine(configSongItem.Line, resSuccess);
-                        notesData = ConvertLinePercent(configSongItem.NotePercentage, songs);
+                        List<NoteData> lineNotes = ConvertLine(configSongItem.Line, resSuccess);
+                        notesData = ConvertLinePercent(configSongItem.NotePercentage, lineNotes);
                         PrepareGamePlay();
                     }, resError => {
                         ShowMessageLoading(false, SingletonMono<CyraraLocalization>.Instance.GetString(103));

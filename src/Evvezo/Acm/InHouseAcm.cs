@@ -25,26 +25,26 @@ namespace Evvezo.Acm
         public void ActiveLog(bool isShow)
         {
             // The trailing ';' matches the ';'-separated string built for init.
-            string result = Application.identifier + ";";
-            AndroidJavaClass testPugin = new AndroidJavaClass(PackageClassName);
-            testPugin.CallStatic("setCurrentBundleId", result);
+            string bundleId = Application.identifier + ";";
+            AndroidJavaClass ACMManager = new AndroidJavaClass(PackageClassName);
+            ACMManager.CallStatic("setCurrentBundleId", bundleId);
         }
         // Use this for set bundle ID application
         public void SetCurrentBundleId()
         {
-            string result = Application.identifier + ";";
-            AndroidJavaClass testPugin = new AndroidJavaClass(PackageClassName);
-            testPugin.CallStatic("setCurrentBundleId", result);
+            string bundleId = Application.identifier + ";";
+            AndroidJavaClass ACMManager = new AndroidJavaClass(PackageClassName);
+            ACMManager.CallStatic("setCurrentBundleId", bundleId);
         }
         public void SetCurrentAppName()
         {
-            AndroidJavaClass testPugin = new AndroidJavaClass(PackageClassName);
-            testPugin.CallStatic("setCurrentAppName", Application.productName);
+            AndroidJavaClass ACMManager = new AndroidJavaClass(PackageClassName);
+            ACMManager.CallStatic("setCurrentAppName", Application.productName);
         }
         public void SetCurrentVersion()
         {
-            AndroidJavaClass testPugin = new AndroidJavaClass(PackageClassName);
-            testPugin.CallStatic("setCurrentVersion", Application.version);
+            AndroidJavaClass ACMManager = new AndroidJavaClass(PackageClassName);
+            ACMManager.CallStatic("setCurrentVersion", Application.version);
         }
         /// <summary>
         /// An exception from the Java call is logged and ends the coroutine, so initialized stays

@@ -183,14 +183,14 @@ namespace Evvezo.Acm
                 this.acmProvidersMap.Add(InHouseAcm.NAME, new InHouseAcm());
             }
 
-            foreach (string intelLevelProvider in this.acmProviders)
+            foreach (string providerName in this.acmProviders)
             {
-                if (!this.acmProvidersMap.ContainsKey(intelLevelProvider))
+                if (!this.acmProvidersMap.ContainsKey(providerName))
                 {
                     continue;
                 }
 
-                var provider = this.acmProvidersMap[intelLevelProvider];
+                var provider = this.acmProvidersMap[providerName];
                 this.interstitialProviders.Add(provider);
             }
         }
