@@ -47,8 +47,7 @@ public class FriendBoard : MonoBehaviour
             {
                 try
                 {
-                    string jsonTemp = resGetInfo.RawResult;
-                    FBFriendQuery query = JsonReader.Deserialize(jsonTemp, typeof(FBFriendQuery)) as FBFriendQuery;
+                    FBFriendQuery query = JsonReader.Deserialize(resGetInfo.RawResult, typeof(FBFriendQuery)) as FBFriendQuery;
 
                     for (int i = 0; i < query.data.Count; i++)
                     {

@@ -336,12 +336,10 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
     /// the list is empty.
     /// </summary>
     private List<NoteData> ConvertLine(int line, List<NoteData> noteList) {
-        int index = 0;
         List<NoteData> resList = new List<NoteData>();
         for (int i = 0; i < noteList.Count; i++) {
             if (noteList[i].stringIndex == line) {
                 resList.Add(noteList[i]);
-                index++;
             }
         }
         return resList;
@@ -388,7 +386,7 @@ public class LoadingGamePlayCtrl : MonoBehaviour {
         // and the 3 s wait lets that animation finish before the canvas is hidden.
         ShowProgressLoading(0.75f);
         while (!this.infiniteTrack.GetmInitState()) yield return 0;
-        infiniteTrack.GenerateObstacle(SingletonMono<MainGameManager>.Instance.mainGameConfigs.MIN_NOTE_SYNC, (float)SingletonMono<MainGameManager>.Instance.mainGameConfigs.OBSTACLE_DISTANCE);
+        infiniteTrack.GenerateObstacle(SingletonMono<MainGameManager>.Instance.mainGameConfigs.MIN_NOTE_SYNC, SingletonMono<MainGameManager>.Instance.mainGameConfigs.OBSTACLE_DISTANCE);
         ShowProgressLoading(1f, 2.5f);
         yield return new WaitForSeconds(3);
         OnCompleteInitObstacle();

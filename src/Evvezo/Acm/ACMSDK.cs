@@ -311,7 +311,7 @@ namespace Evvezo.ACM
             OnEventGetFileMidiFail = onGetFileMidiFail;
             OnEventGetFileMidiSuccess = onGetFileMidiSuccess;
 
-            songId = songID.ToString();
+            songId = songID;
             timeBeginMidi = DateTime.Now;
             SendEventGetMidiStart(songId);
 

@@ -49,8 +49,7 @@ namespace Evvezo.ACM
         /// </summary>
         public ApiRequest(string url, string method, string data) : this(url, method)
         {
-            string postData = data;
-            byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+            byte[] byteArray = Encoding.UTF8.GetBytes(data);
             this.request.ContentType = "application/x-www-form-urlencoded";
             // This is the UTF-8 byte count, not the character count. For example, "é" counts as 2.
             this.request.ContentLength = byteArray.Length;

@@ -16,9 +16,7 @@ namespace Evvezo.ACM
 
         public string GetBundleId()
         {
-            string bundleId = string.Empty;
-            bundleId = Application.identifier;
-            return bundleId;
+            return Application.identifier;
         }
 
         public string GetProductName()
@@ -60,7 +58,7 @@ namespace Evvezo.ACM
 
         public string GetDeviceInfo()
         {
-            return (SystemInfo.deviceModel + ' ' + SystemInfo.operatingSystem).ToString();
+            return SystemInfo.deviceModel + ' ' + SystemInfo.operatingSystem;
         }
 
 

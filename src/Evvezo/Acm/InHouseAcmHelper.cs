@@ -294,7 +294,6 @@ namespace Evvezo.Acm
                 {
                     path = string.Format("file://{0}", path);
                 }
-                var jsonData = String.Empty;
                 var acmdata = new InHouseAcmInitConfig();
                 EventInitSuccess(acmdata, string.Empty);
             }

@@ -85,9 +85,7 @@ namespace Evvezo.ACM
             if (crossElementCache == null) return null;
             if (crossElementCache.ContainsKey(songID))
             {
-                CrossElement crossElement = crossElementCache[songID];
-
-                return crossElement;
+                return crossElementCache[songID];
             }
 
             return null;

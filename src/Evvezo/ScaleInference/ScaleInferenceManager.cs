@@ -42,8 +42,7 @@ namespace Evvezo.ScaleInference
 
         public int GetConfigScaleInference()
         {
-            var temp = GetScaleInference().GetConfigScaleInference();
-            return temp;
+            return GetScaleInference().GetConfigScaleInference();
         }
 
         public int GetSpeedRandom(int speed)
