@@ -48,23 +48,20 @@ namespace UnityEngine
         /// <summary>UnityPlayer.UnitySendMessage: calls the method on the named object's components on the next frame.</summary>
         public static void UnitySendMessage(string gameObjectName, string methodName, string message)
         {
-            lock (nextFrame)
+            Later(() =>
             {
-                nextFrame.Add(() =>
+                var target = GameObject.Find(gameObjectName);
+                if (target == null)
                 {
-                    var target = GameObject.Find(gameObjectName);
-                    if (target == null)
-                    {
-                        Debug.Log("UnitySendMessage: no object named " + gameObjectName);
-                        return;
-                    }
-                    foreach (var component in target.components.ToArray())
-                    {
-                        var method = component.GetType().GetMethod(methodName, MessageFlags, null, new[] { typeof(string) }, null);
-                        method?.Invoke(component, new object[] { message });
-                    }
-                });
-            }
+                    Debug.Log("UnitySendMessage: no object named " + gameObjectName);
+                    return;
+                }
+                foreach (var component in target.components.ToArray())
+                {
+                    var method = component.GetType().GetMethod(methodName, MessageFlags, null, new[] { typeof(string) }, null);
+                    method?.Invoke(component, new object[] { message });
+                }
+            });
         }
 
         internal static void Later(Action action)
